@@ -1,0 +1,19 @@
+using System;
+using System.Xml.Serialization;
+using RestSharp.Serializers;
+
+namespace FENSANIX.DalviTra.IntegrationService.Client.Responses
+{
+    /// <summary>
+    ///     Response Envelope using the xml schemas as defined in the WSDL file
+    /// </summary>
+    [XmlRoot(ElementName = "GetDataResponse")]
+    [SerializeAs(Name = "GetDataResponse")]
+    [Serializable]
+    public sealed class GetDataResponse
+    {
+        [XmlElement(ElementName = "response")]
+        [SerializeAs(Name = "response")]
+        public string Response { get; set; }
+    }
+}

@@ -1,0 +1,25 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations;
+using System.Runtime.Serialization;
+
+namespace FENSANIX.DalviTra.IntegrationService.Client.Parameters
+{
+    [Serializable]
+    [DataContract]
+    public sealed class CreatePurchaseOrderParameters : AbstractParameters
+    {
+        public CreatePurchaseOrderParameters()
+        {
+            ServiceMethodName = "FENSANIX.DalviTra.OdA.xamlx/Create";
+        }
+
+        [DataMember(Name = "company", Order = 0)]
+        [Required]
+        public string Company { get; set; }
+
+        [DataMember(Name = "items", Order = 1)]
+        [Required]
+        public IList<CreatePurchaseOrderLine> Items { get; set; }
+    }
+}
