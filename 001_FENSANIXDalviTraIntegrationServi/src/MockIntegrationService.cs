@@ -119,7 +119,8 @@ namespace FENSANIX.DalviTra.IntegrationService.Client
             Raise.ArgumentException.IfIsNotValid(parameters, nameof(parameters), "Parameters are not valid");
 
             // Sample code, overwrite in project source to customize return values!
-            var items = GetData(parameters).Items.Cast<IDictionary>().Select(data =>
+            var rows = GetData(parameters).Items.Cast<IDictionary>().ToList();
+            var items = rows.Select(data =>
             {
                 var adapter = DictionaryAdapterFactory.GetAdapter<TItem>(data);
                 return adapter;
@@ -129,7 +130,7 @@ namespace FENSANIX.DalviTra.IntegrationService.Client
             {
                 Items = items,
                 RawRequest = JsonConvert.SerializeObject(parameters, Formatting.Indented),
-                RawResponse = JsonConvert.SerializeObject(items, Formatting.Indented),
+                RawResponse = JsonConvert.SerializeObject(rows, Formatting.Indented),
                 ResponseStatusCode = HttpStatusCode.OK
             };
 
@@ -158,7 +159,7 @@ namespace FENSANIX.DalviTra.IntegrationService.Client
                                     }
                                 }
                                 break;
-                            case GetDataFilterOperator.Greater:
+                            case GetDataFilterOperator.GreaterThan:
                                 foreach (var v in f.Values)
                                 {
                                     if (CustomCompare(k.Value, v) > 0)
@@ -167,7 +168,7 @@ namespace FENSANIX.DalviTra.IntegrationService.Client
                                     }
                                 }
                                 break;
-                            case GetDataFilterOperator.GreaterEqual:
+                            case GetDataFilterOperator.GreaterThanOrEqual:
                                 foreach (var v in f.Values)
                                 {
                                     if (CustomCompare(k.Value, v) >= 0)
@@ -176,7 +177,7 @@ namespace FENSANIX.DalviTra.IntegrationService.Client
                                     }
                                 }
                                 break;
-                            case GetDataFilterOperator.Less:
+                            case GetDataFilterOperator.LessThan:
                                 foreach (var v in f.Values)
                                 {
                                     if (CustomCompare(k.Value, v) < 0)
@@ -185,7 +186,7 @@ namespace FENSANIX.DalviTra.IntegrationService.Client
                                     }
                                 }
                                 break;
-                            case GetDataFilterOperator.LessEqual:
+                            case GetDataFilterOperator.LessThanOrEqual:
                                 foreach (var v in f.Values)
                                 {
                                     if (CustomCompare(k.Value, v) <= 0)
@@ -338,6 +339,115 @@ namespace FENSANIX.DalviTra.IntegrationService.Client
                 Items = p.Items?.Select(i => new CreatePurchaseOrderItem
                 {
                     LegacyId = "Legacy",
+                    DynamicsId = Guid.NewGuid().ToString("D"),
+                    Message = "Sample message",
+                    Operation = SendDataOperation.C,
+                    Status = SendDataStatus.Ok
+                }).ToList()
+            };
+
+            return result;
+        }
+
+        #endregion
+
+        #region CanClosePurchaseOrder
+
+        protected override CanClosePurchaseOrderResult CanClosePurchaseOrderInternal(CanClosePurchaseOrderParameters p)
+        {
+            Raise.ArgumentException.IfIsNotValid(p, "parameters", "Parameters are not valid");
+
+            var result = new CanClosePurchaseOrderResult
+            {
+                OverallStatus = SendDataStatus.Ok,
+                OverallMessage = "Sample overall message",
+                RawRequest = JsonConvert.SerializeObject(p, Formatting.Indented),
+                Items = new List<CanClosePurchaseOrderItem>
+                {
+                    new CanClosePurchaseOrderItem
+                    {
+                        LegacyId = p.PurchID,
+                        DynamicsId = Guid.NewGuid().ToString("D"),
+                        Message = "Sample message",
+                        Operation = SendDataOperation.None,
+                        Status = SendDataStatus.Ok,
+                        CanClosePO = true
+                    }
+                }
+            };
+
+            return result;
+        }
+
+        #endregion
+
+        #region CheckPurchaseOrderReleaseStatus
+
+        protected override CheckPurchaseOrderReleaseStatusResult CheckPurchaseOrderReleaseStatusInternal(CheckPurchaseOrderReleaseStatusParameters p)
+        {
+            Raise.ArgumentException.IfIsNotValid(p, "parameters", "Parameters are not valid");
+
+            var result = new CheckPurchaseOrderReleaseStatusResult
+            {
+                OverallStatus = SendDataStatus.Ok,
+                OverallMessage = "Sample overall message",
+                RawRequest = JsonConvert.SerializeObject(p, Formatting.Indented),
+                Items = p.Items.Select(i => new CheckPurchaseOrderReleaseStatusItem
+                {
+                    LegacyId = i.Legacy.ToString(CultureInfo.InvariantCulture),
+                    DynamicsId = Guid.NewGuid().ToString("D"),
+                    Message = "Sample message",
+                    Operation = SendDataOperation.None,
+                    Status = SendDataStatus.Ok,
+                    POReleaseStatusCheck = !string.IsNullOrEmpty(i.SalId)
+                }).ToList()
+            };
+
+            return result;
+        }
+
+        #endregion
+
+        #region CreateInvoice
+
+        protected override CreateInvoiceResult CreateInvoiceInternal(CreateInvoiceParameters p)
+        {
+            Raise.ArgumentException.IfIsNotValid(p, "parameters", "Parameters are not valid");
+
+            var result = new CreateInvoiceResult
+            {
+                OverallStatus = SendDataStatus.Ok,
+                OverallMessage = "Sample overall message",
+                RawRequest = JsonConvert.SerializeObject(p, Formatting.Indented),
+                Items = p.Entities.SelectMany(e => e.Items, (e, i) => new Results.CreateInvoiceItem
+                {
+                    LegacyId = e.InvoiceId,
+                    DynamicsId = Guid.NewGuid().ToString("D"),
+                    Message = "Sample message",
+                    Operation = SendDataOperation.C,
+                    Status = SendDataStatus.Ok
+                }).ToList()
+            };
+
+            return result;
+        }
+
+        #endregion
+
+        #region CreatePurchaseOrderReceipt
+
+        protected override CreatePurchaseOrderReceiptResult CreatePurchaseOrderReceiptInternal(CreatePurchaseOrderReceiptParameters p)
+        {
+            Raise.ArgumentException.IfIsNotValid(p, "parameters", "Parameters are not valid");
+
+            var result = new CreatePurchaseOrderReceiptResult
+            {
+                OverallStatus = SendDataStatus.Ok,
+                OverallMessage = "Sample overall message",
+                RawRequest = JsonConvert.SerializeObject(p, Formatting.Indented),
+                Items = p.Items.Select(i => new CreatePurchaseOrderReceiptItem
+                {
+                    LegacyId = i.PurchId,
                     DynamicsId = Guid.NewGuid().ToString("D"),
                     Message = "Sample message",
                     Operation = SendDataOperation.C,

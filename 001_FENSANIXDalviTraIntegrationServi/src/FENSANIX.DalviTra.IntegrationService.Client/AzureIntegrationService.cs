@@ -201,7 +201,7 @@ namespace FENSANIX.DalviTra.IntegrationService.Client
             var exec = TryExecute<List<SendDataResponse>>(client, request, rawRequest, p.RetryCount);
 
             // logic to extract the response
-            return ExtractSendDataResult<List<SendDataResponse>, CreateInvoiceResult, CreateInvoiceItem>("create_invoice", rawRequest, exec, (i, x) => i);
+            return ExtractSendDataResult<List<SendDataResponse>, CreateInvoiceResult, Results.CreateInvoiceItem>("create_invoice", rawRequest, exec, (i, x) => i);
         }
 
         /// <summary>
@@ -287,6 +287,106 @@ namespace FENSANIX.DalviTra.IntegrationService.Client
 
             // logic to extract the response
             return ExtractSendDataResult<List<SendDataResponse>, CreatePurchaseOrderResult, CreatePurchaseOrderItem>("create_oda", rawRequest,
+                exec, (i, x) => i);
+        }
+
+        /// <summary>
+        /// Check whether the release of purchase order lines has been done
+        /// </summary>
+        /// <param name="p">Input parameters</param>
+        /// <returns><see cref="CheckPurchaseOrderReleaseStatusResult"/> with results</returns>
+        protected override CheckPurchaseOrderReleaseStatusResult CheckPurchaseOrderReleaseStatusInternal(CheckPurchaseOrderReleaseStatusParameters p)
+        {
+            var tokenResponse = RetrieveAccessToken();
+
+            var sdr = new SendDataRequest<object>
+            {
+                Operations = p.Items.Select(i => new SendDataOperation<object>
+                {
+                    CorrelationID = Guid.NewGuid(),
+                    Data          = new
+                    {
+                        SalId                = i.SalId,
+                        Company              = p.Company,
+                        Legacy               = i.Legacy,
+                        AgreementLineRecId   = i.AgreementLineRecId,
+                        CompanyId            = i.CompanyId,
+                        CostCenter           = i.CostCenter,
+                        CurrencyCode         = i.CurrencyCode,
+                        Description          = i.Description,
+                        InventCategory       = i.InventCategory,
+                        InventCountry        = i.InventCountry,
+                        InventDetail         = i.InventDetail,
+                        InventNESNationality = i.InventNESNationality,
+                        InventRole           = i.InventRole,
+                        ItemId               = i.ItemId,
+                        LanguageId           = i.LanguageId,
+                        PurchUnit            = i.PurchUnit,
+                        Quantity             = i.Quantity,
+                        Requester            = i.Requester,
+                        Resource             = i.Resource,
+                        ServiceDate          = i.ServiceDate?.ToString("yyyy-MM-dd"),
+                        VendAccount          = i.VendAccount,
+                        WorkCode             = i.WorkCode
+                    }
+                }).ToList(),
+                UserId     = p.UserId
+            };
+
+            var client     = new RestClient(IntegrationServiceUri);
+            var request    = new RestRequest("entity/{erId}/send", Method.POST);
+            var rawRequest = JsonConvert.SerializeObject(sdr, JsonSerializerSettings);
+            request.AddHeader("Authorization", $"{tokenResponse.Token_Type} {tokenResponse.Access_Token}");
+            request.AddUrlSegment("erId", "poreleasestatuscheck");
+            request.AddParameter("application/json", rawRequest, ParameterType.RequestBody);
+
+            var exec = TryExecute<List<SendDataResponse>>(client, request, rawRequest, p.RetryCount);
+
+            // logic to extract the response
+            return ExtractSendDataResult<List<SendDataResponse>, CheckPurchaseOrderReleaseStatusResult, CheckPurchaseOrderReleaseStatusItem>("check_po_release_status", rawRequest,
+                exec, (i, x) =>
+                {
+                    i.POReleaseStatusCheck = x.Error == null;
+                    return i;
+                });
+        }
+
+        /// <summary>
+        /// Create the receipt of purchase orders
+        /// </summary>
+        /// <param name="p">Input parameters</param>
+        /// <returns><see cref="CreatePurchaseOrderReceiptResult"/> with results</returns>
+        protected override CreatePurchaseOrderReceiptResult CreatePurchaseOrderReceiptInternal(CreatePurchaseOrderReceiptParameters p)
+        {
+            var tokenResponse = RetrieveAccessToken();
+
+            var sdr = new SendDataRequest<object>
+            {
+                Operations = p.Items.Select(i => new SendDataOperation<object>
+                {
+                    CorrelationID = Guid.NewGuid(),
+                    Data          = new
+                    {
+                        PurchId     = i.PurchId,
+                        Company     = p.Company,
+                        SalId       = p.SalId,
+                        ReceiptDate = p.ReceiptDate.ToString("yyyy-MM-dd")
+                    }
+                }).ToList(),
+                UserId     = p.UserId
+            };
+
+            var client     = new RestClient(IntegrationServiceUri);
+            var request    = new RestRequest("entity/{erId}/send", Method.POST);
+            var rawRequest = JsonConvert.SerializeObject(sdr, JsonSerializerSettings);
+            request.AddHeader("Authorization", $"{tokenResponse.Token_Type} {tokenResponse.Access_Token}");
+            request.AddUrlSegment("erId", "poreceipt");
+            request.AddParameter("application/json", rawRequest, ParameterType.RequestBody);
+
+            var exec = TryExecute<List<SendDataResponse>>(client, request, rawRequest, p.RetryCount);
+
+            // logic to extract the response
+            return ExtractSendDataResult<List<SendDataResponse>, CreatePurchaseOrderReceiptResult, CreatePurchaseOrderReceiptItem>("create_po_receipt", rawRequest,
                 exec, (i, x) => i);
         }
 

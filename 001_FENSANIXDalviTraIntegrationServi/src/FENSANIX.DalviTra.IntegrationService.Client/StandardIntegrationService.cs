@@ -60,7 +60,7 @@ namespace FENSANIX.DalviTra.IntegrationService.Client
             var requestNode = new CanClosePurchaseOrderNode
                                   {
                                       Company = p.Company, 
-                                      RemoveMe = new[] { new CanClosePurchaseOrderItem { PurchID = p.PurchID } }
+                                      RemoveMe = new[] { new Requests.Standard.CanClosePurchaseOrderItem { PurchID = p.PurchID } }
                                   };
 
             var client = new RestClient(ServiceUrl);
@@ -429,14 +429,14 @@ namespace FENSANIX.DalviTra.IntegrationService.Client
                                         new Requests.Standard.GetDataSearchFilter
                                             {
                                                 Name = p.PageSizeFilterName, 
-                                                Operator = Requests.Standard.GetDataSearchFilter.FilterMappings[GetDataFilterOperator.Equals], 
+                                                Operator = Requests.Standard.GetDataSearchFilter.FilterMappings[GetDataFilterOperator.Equal], 
                                                 Values = new object[] { p.PageSize }
                                             },
                                         new Requests.Standard.GetDataSearchFilter
                                             {
                                                 Name = p.PageNumberFilterName, 
                                                 Operator =
-                                                    Requests.Standard.GetDataSearchFilter.FilterMappings[GetDataFilterOperator.Equals], 
+                                                    Requests.Standard.GetDataSearchFilter.FilterMappings[GetDataFilterOperator.Equal], 
                                                 Values = pageNumberFilterValues
                                             }
                                     };
@@ -564,14 +564,14 @@ namespace FENSANIX.DalviTra.IntegrationService.Client
                                         new Requests.Standard.GetDataSearchFilter
                                             {
                                                 Name = p.PageSizeFilterName, 
-                                                Operator = Requests.Standard.GetDataSearchFilter.FilterMappings[GetDataFilterOperator.Equals], 
+                                                Operator = Requests.Standard.GetDataSearchFilter.FilterMappings[GetDataFilterOperator.Equal], 
                                                 Values = new object[] { p.PageSize }
                                             },
                                         new Requests.Standard.GetDataSearchFilter
                                             {
                                                 Name = p.PageNumberFilterName, 
                                                 Operator =
-                                                    Requests.Standard.GetDataSearchFilter.FilterMappings[GetDataFilterOperator.Equals], 
+                                                    Requests.Standard.GetDataSearchFilter.FilterMappings[GetDataFilterOperator.Equal], 
                                                 Values = pageNumberFilterValues
                                             }
                                     };

@@ -2,7 +2,7 @@ using System;
 using System.Xml.Serialization;
 using RestSharp.Serializers;
 
-namespace FENSANIX.DalviTra.IntegrationService.Client.Responses
+namespace FENSANIX.DalviTra.IntegrationService.Client.Responses.Standard
 {
     /// <summary>
     ///     Response Envelope using the xml schemas as defined in the WSDL file
@@ -45,7 +45,7 @@ namespace FENSANIX.DalviTra.IntegrationService.Client.Responses
     }
 
     [Serializable]
-    public abstract class AbstractSendDataResponse
+    public abstract class AbstractSendDataResponse : IIntegrationResponse
     {
         public abstract string GetResult();
     }

@@ -44,10 +44,10 @@ namespace FENSANIX.DalviTra.IntegrationService.Client.Requests {
 
         public static Dictionary<GetDataFilterOperator, string> FilterMappings = new Dictionary<GetDataFilterOperator, string> {
             { GetDataFilterOperator.Equal, "eq" },
-            { GetDataFilterOperator.Greater, "gt" },
-            { GetDataFilterOperator.GreaterOrEqual, "ge" },
-            { GetDataFilterOperator.Less, "lt" },
-            { GetDataFilterOperator.LessOrEqual, "le" },
+            { GetDataFilterOperator.GreaterThan, "gt" },
+            { GetDataFilterOperator.GreaterThanOrEqual, "ge" },
+            { GetDataFilterOperator.LessThan, "lt" },
+            { GetDataFilterOperator.LessThanOrEqual, "le" },
             { GetDataFilterOperator.NotEqual, "ne" }
         };
     }

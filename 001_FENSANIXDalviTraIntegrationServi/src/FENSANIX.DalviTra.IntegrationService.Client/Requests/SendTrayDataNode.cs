@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
+using FENSANIX.DalviTra.IntegrationService.Client.Requests.Standard;
 using RestSharp.Serializers;
 
 namespace FENSANIX.DalviTra.IntegrationService.Client.Requests {

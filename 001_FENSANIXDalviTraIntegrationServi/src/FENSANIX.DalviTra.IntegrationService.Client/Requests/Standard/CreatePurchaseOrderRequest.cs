@@ -1,7 +1,6 @@
 using System;
 using System.Xml.Serialization;
 using FENSANIX.DalviTra.IntegrationService.Client.Parameters;
-using FENSANIX.DalviTra.IntegrationService.Client.Utilities;
 using RestSharp.Serializers;
 
 namespace FENSANIX.DalviTra.IntegrationService.Client.Requests.Standard

@@ -4,7 +4,6 @@ using System.Xml.Serialization;
 using Newtonsoft.Json;
 using RestSharp.Serializers;
 using FENSANIX.DalviTra.IntegrationService.Client.Parameters;
-using FENSANIX.DalviTra.IntegrationService.Client.Utilities;
 
 namespace FENSANIX.DalviTra.IntegrationService.Client.Requests.Standard
 {
