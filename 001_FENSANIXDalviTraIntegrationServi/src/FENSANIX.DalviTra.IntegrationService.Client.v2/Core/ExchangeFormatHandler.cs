@@ -59,8 +59,8 @@ namespace FENSANIX.DalviTra.IntegrationService.Client.Core
 		}
 
 		/// <summary>
-		///     Reads one dictionary per row (lower-case, case-insensitive keys) holding every expected attribute, null
-		///     where the row has none; when <paramref name="overall" /> is given it receives the root's attributes.
+		///     Reads one dictionary per row (lower-case, case-insensitive keys) holding its attributes and every
+		///     expected attribute, null where the row has none; when <paramref name="overall" /> is given it receives the root's attributes.
 		/// </summary>
 		public static IEnumerable<IDictionary<string, string>> Deserialize(string data, IEnumerable<string> expectedAttributes, IDictionary<string, string> overall)
 		{
@@ -73,13 +73,13 @@ namespace FENSANIX.DalviTra.IntegrationService.Client.Core
 				}
 			}
 
-			var expected = expectedAttributes.Select(x => x.ToLowerInvariant()).ToList();
+			var expected = expectedAttributes.Select(x => x.ToLowerInvariant()).Distinct().ToList();
 			return root.Elements().Select(e =>
 			{
-				IDictionary<string, string> row = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-				foreach (var name in expected)
+				IDictionary<string, string> row = expected.ToDictionary(x => x, x => (string)null, StringComparer.OrdinalIgnoreCase);
+				foreach (var attribute in e.Attributes())
 				{
-					row[name] = (string)e.Attributes().FirstOrDefault(a => string.Equals(a.Name.LocalName, name, StringComparison.OrdinalIgnoreCase));
+					row[attribute.Name.LocalName.ToLowerInvariant()] = attribute.Value;
 				}
 
 				return row;
