@@ -41,16 +41,10 @@ namespace FENSANIX.DalviTra.IntegrationService.Client
             {
                 if (p.SearchFilters != null && p.SearchFilters.Count > 0)
                 {
+                    filteredItems = new List<IDictionary<string, string>>(mockData.GetDataItems);
                     foreach (var filter in p.SearchFilters)
                     {
-                        if (filteredItems.Count > 0)
-                        {
-                            filteredItems = ApplyFilter(filter, filteredItems);
-                        }
-                        else
-                        {
-                            filteredItems = ApplyFilter(filter, mockData.GetDataItems);
-                        }
+                        filteredItems = ApplyFilter(filter, filteredItems);
                     }
                 }
                 else
@@ -196,12 +190,9 @@ namespace FENSANIX.DalviTra.IntegrationService.Client
                                 }
                                 break;
                             case GetDataFilterOperator.NotEqual:
-                                foreach (var v in f.Values)
+                                if (f.Values.All(v => CustomCompare(k.Value, v) != 0))
                                 {
-                                    if (CustomCompare(k.Value, v) != 0)
-                                    {
-                                        result.Add(row);
-                                    }
+                                    result.Add(row);
                                 }
                                 break;
                         }

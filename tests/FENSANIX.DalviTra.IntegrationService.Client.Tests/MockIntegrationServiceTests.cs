@@ -20,6 +20,18 @@ public sealed class MockIntegrationServiceTests
         var row = Assert.Single(_service.GetData(p).Items);
 
         Assert.Equal(new Dictionary<string, string> { ["stato"] = "B", ["prezzo"] = "7", ["idconvenzione"] = "C2" }, row);
+
+        // Each filter keeps only the rows that passed the filters before it.
+        p.SearchFilters = new[]
+        {
+            new GetDataSearchFilter { Name = "stato", Operator = GetDataFilterOperator.Equal, Values = new object[] { "Z" } },
+            new GetDataSearchFilter { Name = "idconvenzione", Operator = GetDataFilterOperator.Equal, Values = new object[] { "C1" } }
+        };
+        Assert.Empty(_service.GetData(p).Items);
+
+        // A NotEqual row is kept once, when it differs from every value.
+        p.SearchFilters = new[] { new GetDataSearchFilter { Name = "idconvenzione", Operator = GetDataFilterOperator.NotEqual, Values = new object[] { "C1", "C3" } } };
+        Assert.Equal(new[] { "C2" }, _service.GetData(p).Items.Select(i => i["idconvenzione"]));
     }
 
     [Fact]
