@@ -57,7 +57,7 @@ namespace FENSANIX.DalviTra.IntegrationService.Client
                     buffer = filteredItems;
                 }
 
-                var isKey = false;
+                var isKey = true;
                 if (buffer.Count != 0)
                 {
                     for (var i = 0; i < buffer.Count; i++)
@@ -66,7 +66,7 @@ namespace FENSANIX.DalviTra.IntegrationService.Client
 
                         foreach (var key in mockData.GetDataKey)
                         {
-                            isKey = p.EntityAttributes.Contains(key);
+                            isKey &= p.EntityAttributes.Contains(key);
                         }
 
                         foreach (var m in p.EntityAttributes)
@@ -87,7 +87,7 @@ namespace FENSANIX.DalviTra.IntegrationService.Client
 
                                 if (buffer[i].TryGetValue(key, out value))
                                 {
-                                    x.Add(key, value);
+                                    x[key] = value;
                                 }
                             }
                         }

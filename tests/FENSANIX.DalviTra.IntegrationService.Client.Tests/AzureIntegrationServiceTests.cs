@@ -207,5 +207,9 @@ public sealed class AzureIntegrationServiceTests : IClassFixture<StandIn>
         var service = _standIn.Azure("http://127.0.0.1:9/token");
 
         Assert.Throws<InvalidOperationException>(() => service.GetData(Read("item", "Code")));
+
+        // An HTTP error of the token endpoint (400: no client id) gives no token either.
+        var refused = new AzureIntegrationService(new Uri(_standIn.Url + "/"), new Uri(_standIn.Url + "/token"), "", "secret", "resource");
+        Assert.Throws<InvalidOperationException>(() => refused.GetData(Read("item", "Code")));
     }
 }

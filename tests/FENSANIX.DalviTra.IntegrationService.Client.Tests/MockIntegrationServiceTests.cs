@@ -19,7 +19,11 @@ public sealed class MockIntegrationServiceTests
 
         var row = Assert.Single(_service.GetData(p).Items);
 
-        Assert.Equal(new Dictionary<string, string> { ["stato"] = "B", ["prezzo"] = "7", ["idconvenzione"] = "C2" }, row);
+        Assert.Equal(new Dictionary<string, string> { ["stato"] = "B", ["prezzo"] = "7", ["idconvenzione"] = "C2", ["idrigaconvenzione"] = "1" }, row);
+
+        // Every key column is added once, when any of them is not asked for.
+        p.EntityAttributes = new[] { "idrigaconvenzione", "stato" };
+        Assert.Equal(new Dictionary<string, string> { ["idrigaconvenzione"] = "1", ["stato"] = "B", ["idconvenzione"] = "C2" }, Assert.Single(_service.GetData(p).Items));
 
         // Each filter keeps only the rows that passed the filters before it.
         p.SearchFilters = new[]

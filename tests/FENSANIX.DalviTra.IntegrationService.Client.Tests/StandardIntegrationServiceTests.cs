@@ -1,3 +1,4 @@
+using FENSANIX.DalviTra.IntegrationService.Client.Core;
 using FENSANIX.DalviTra.IntegrationService.Client.Exceptions;
 using FENSANIX.DalviTra.IntegrationService.Client.Extensions.Entities.GetData;
 using FENSANIX.DalviTra.IntegrationService.Client.Extensions.Entities.SendData;
@@ -93,6 +94,12 @@ public sealed class StandardIntegrationServiceTests : IClassFixture<StandIn>
         var p = Read("PurchaseOrder", "PurchId", "Quantity");
         p.SearchFilters = new[] { new GetDataSearchFilter { Name = "PurchId", Operator = GetDataFilterOperator.Equal, Values = new object[] { po1, po2 } } };
         Assert.Equal(new[] { "2,5", "2,5" }, _service.GetData(p).Items.Select(r => r["quantity"]));
+
+        // The purchase order nodes serialize through the custom XML serializer too, their items as elements.
+        var items = new[] { new Requests.Standard.CreatePurchaseOrderItem { PurchId = po1 } };
+        Assert.Contains($"<item PurchId=\"{po1}\" />", new CustomXmlSerializer().Serialize(new Requests.Standard.CreatePurchaseOrderNode { RemoveMe = items }));
+        var oldItems = new[] { new Requests.CreatePurchaseOrderItem { PurchId = po1 } };
+        Assert.Contains($"<item PurchId=\"{po1}\" />", new CustomXmlSerializer().Serialize(new Requests.CreatePurchaseOrderNode { RemoveMe = oldItems }));
     }
 
     [Fact]
@@ -124,6 +131,10 @@ public sealed class StandardIntegrationServiceTests : IClassFixture<StandIn>
         Assert.Equal(SendDataStatus.Ok, before.OverallStatus);
         Assert.False(before.Items.Single().CanClosePO);
         Assert.True(after.Items.Single().CanClosePO);
+
+        // The node serializes through the custom XML serializer too, in the shape that is sent.
+        var node = new Requests.Standard.CanClosePurchaseOrderNode { Company = "C01", RemoveMe = new[] { new Requests.Standard.CanClosePurchaseOrderItem { PurchID = po } } };
+        Assert.Contains($"<item PURCHID=\"{po}\" />", new CustomXmlSerializer().Serialize(node));
     }
 
     [Fact]

@@ -1239,7 +1239,7 @@ namespace FENSANIX.DalviTra.IntegrationService.Client
                 request.AddParameter("application/x-www-form-urlencoded", $"grant_type={Uri.EscapeDataString(task.GrantType)}&client_id={Uri.EscapeDataString(task.ClientId)}&client_secret={Uri.EscapeDataString(task.ClientSecret)}&resource={Uri.EscapeDataString(task.Resource)}", ParameterType.RequestBody);
 
                 var resp = client.Execute<TokenResponse>(request);
-                if (resp.ResponseStatus == ResponseStatus.Error)
+                if (!resp.IsSuccessful)
                 {
                     Log.ErrorException("Authentication server responded with an error: {ErrorResponseContent}", resp.ErrorException, resp.Content);
                     throw new Exception("Authentication server responded with an error", resp.ErrorException);

@@ -17,8 +17,8 @@ namespace FENSANIX.DalviTra.IntegrationService.Client.Requests
         [SerializeAs(Name = "Company", Attribute = true)]
         public string Company { get; set; }
 
-        [XmlAttribute(AttributeName = "RemoveMe")]
+        [XmlElement(ElementName = "item")]
         [SerializeAs(Name = "RemoveMe")]
-        public IList<CreatePurchaseOrderItem> RemoveMe { get; set; }
+        public CreatePurchaseOrderItem[] RemoveMe { get; set; }
     }
 }

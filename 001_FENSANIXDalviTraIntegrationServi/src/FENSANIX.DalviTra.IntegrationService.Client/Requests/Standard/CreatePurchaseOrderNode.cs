@@ -149,8 +149,8 @@ namespace FENSANIX.DalviTra.IntegrationService.Client.Requests.Standard
         [XmlAttribute("Company")]
         [SerializeAs(Name = "Company", Attribute = true)]
         public string Company { get; set; }
-        [XmlAttribute("RemoveMe")]
+        [XmlElement("item")]
         [SerializeAs(Name = "RemoveMe")]
-        public IList<CreatePurchaseOrderItem> RemoveMe { get; set; }
+        public CreatePurchaseOrderItem[] RemoveMe { get; set; }
     }
 }

@@ -25,8 +25,8 @@ namespace FENSANIX.DalviTra.IntegrationService.Client.Requests.Standard
     public string Company { get; set; }
 
     [SerializeAs(Name = "RemoveMe")]
-    [XmlAttribute(AttributeName = "RemoveMe")]
-    public IList<CanClosePurchaseOrderItem> RemoveMe { get; set; }
+    [XmlElement(ElementName = "item")]
+    public CanClosePurchaseOrderItem[] RemoveMe { get; set; }
   }
 
   [Serializable]
