@@ -1226,7 +1226,7 @@ namespace FENSANIX.DalviTra.IntegrationService.Client
         {
             try
             {
-                var task = new TokenRequest
+                var tokenRequest = new TokenRequest
                 {
                     GrantType    = "client_credentials",
                     ClientId     = _clientId,
@@ -1236,7 +1236,7 @@ namespace FENSANIX.DalviTra.IntegrationService.Client
 
                 var client             = new RestClient(AuthenticationServiceUri);
                 var request            = new RestRequest(Method.POST);
-                request.AddParameter("application/x-www-form-urlencoded", $"grant_type={Uri.EscapeDataString(task.GrantType)}&client_id={Uri.EscapeDataString(task.ClientId)}&client_secret={Uri.EscapeDataString(task.ClientSecret)}&resource={Uri.EscapeDataString(task.Resource)}", ParameterType.RequestBody);
+                request.AddParameter("application/x-www-form-urlencoded", $"grant_type={Uri.EscapeDataString(tokenRequest.GrantType)}&client_id={Uri.EscapeDataString(tokenRequest.ClientId)}&client_secret={Uri.EscapeDataString(tokenRequest.ClientSecret)}&resource={Uri.EscapeDataString(tokenRequest.Resource)}", ParameterType.RequestBody);
 
                 var resp = client.Execute<TokenResponse>(request);
                 if (!resp.IsSuccessful)

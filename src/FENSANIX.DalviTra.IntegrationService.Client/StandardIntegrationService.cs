@@ -470,7 +470,7 @@ namespace FENSANIX.DalviTra.IntegrationService.Client
 
             bool fetchMore = true;
             int currentPage = 0;
-            var donwloadElapsedTime = TimeSpan.Zero;
+            var downloadElapsedTime = TimeSpan.Zero;
             while (fetchMore)
             {
                 pageNumberFilterValues[0] = ++currentPage;
@@ -489,11 +489,10 @@ namespace FENSANIX.DalviTra.IntegrationService.Client
 
                 req.AddXmlBody(request, p.RequestXmlSchema);
 
-                var timespan = (p.TimeoutMinutes * 60) * 1000;
-                req.Timeout = req.ReadWriteTimeout = timespan;
+                req.Timeout = req.ReadWriteTimeout = p.TimeoutMinutes * 60 * 1000;
 
                 var exec = TryExecute<GetDataResponse>(client, req, p.RetryCount);
-                donwloadElapsedTime += exec.Elapsed;
+                downloadElapsedTime += exec.Elapsed;
 
                 #endregion
 
@@ -547,7 +546,7 @@ namespace FENSANIX.DalviTra.IntegrationService.Client
                 }
             }
 
-            result.ElapsedTime = donwloadElapsedTime;
+            result.ElapsedTime = downloadElapsedTime;
             return result;
         }
 
@@ -605,7 +604,7 @@ namespace FENSANIX.DalviTra.IntegrationService.Client
 
             bool fetchMore = true;
             int currentPage = 0;
-            var donwloadElapsedTime = TimeSpan.Zero;
+            var downloadElapsedTime = TimeSpan.Zero;
             while (fetchMore)
             {
                 pageNumberFilterValues[0] = ++currentPage;
@@ -624,11 +623,10 @@ namespace FENSANIX.DalviTra.IntegrationService.Client
 
                 req.AddXmlBody(request, p.RequestXmlSchema);
 
-                var timespan = (p.TimeoutMinutes * 60) * 1000;
-                req.Timeout = req.ReadWriteTimeout = timespan;
+                req.Timeout = req.ReadWriteTimeout = p.TimeoutMinutes * 60 * 1000;
 
                 var exec = TryExecute<GetDataResponse>(client, req, p.RetryCount);
-                donwloadElapsedTime += exec.Elapsed;
+                downloadElapsedTime += exec.Elapsed;
 
                 #endregion
 
@@ -678,7 +676,7 @@ namespace FENSANIX.DalviTra.IntegrationService.Client
                     throw;
                 }
 
-                result.ElapsedTime = donwloadElapsedTime;
+                result.ElapsedTime = downloadElapsedTime;
             }
 
             return result;
@@ -737,8 +735,7 @@ namespace FENSANIX.DalviTra.IntegrationService.Client
 
                     req.AddXmlBody(request, p.RequestXmlSchema);
 
-                    var timespan = (p.TimeoutMinutes * 60) * 1000;
-                    req.Timeout = req.ReadWriteTimeout = timespan;
+                    req.Timeout = req.ReadWriteTimeout = p.TimeoutMinutes * 60 * 1000;
 
                     var exec = TryExecute<SendDataResponse>(client, req, p.RetryCount);
                     var pageResult = ExtractSendDataResult<SendDataResponse, SendDataResult, SendDataItem>(p.EntityName, req, exec, (i, x) => i);
@@ -856,8 +853,7 @@ namespace FENSANIX.DalviTra.IntegrationService.Client
 
             req.AddXmlBody(request, p.RequestXmlSchema);
 
-            var timespan = (p.TimeoutMinutes * 60) * 1000;
-            req.Timeout = req.ReadWriteTimeout = timespan;
+            req.Timeout = req.ReadWriteTimeout = p.TimeoutMinutes * 60 * 1000;
 
             var exec = TryExecute<SendDataResponse>(client, req, p.RetryCount);
 
@@ -1029,13 +1025,13 @@ namespace FENSANIX.DalviTra.IntegrationService.Client
                 ElapsedTime = exec.Elapsed
             };
 
-            var tmp = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+            var overall = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
             try
             {
                 var resultData = exec.Response.Data.GetResult();
                 result.Items =
-                    ExchangeFormatHandler.Deserialize(resultData, ExpectedSendDataAttributes, tmp)
+                    ExchangeFormatHandler.Deserialize(resultData, ExpectedSendDataAttributes, overall)
                         .Select(
                             x => onItemDeserialized(
                                 new TResItem
@@ -1059,11 +1055,11 @@ namespace FENSANIX.DalviTra.IntegrationService.Client
                                     },
                                 x)).ToList();
 
-                result.OverallStatus = string.IsNullOrEmpty(tmp["status"])
+                result.OverallStatus = string.IsNullOrEmpty(overall["status"])
                                            ? SendDataStatus.None
-                                           : (SendDataStatus)Enum.Parse(typeof(SendDataStatus), tmp["status"], true);
+                                           : (SendDataStatus)Enum.Parse(typeof(SendDataStatus), overall["status"], true);
 
-                result.OverallMessage = tmp.ContainsKey("message") ? tmp["message"] : string.Empty;
+                result.OverallMessage = overall.ContainsKey("message") ? overall["message"] : string.Empty;
             }
             catch (Exception ex)
             {
