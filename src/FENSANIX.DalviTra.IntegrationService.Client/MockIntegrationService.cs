@@ -114,11 +114,7 @@ namespace FENSANIX.DalviTra.IntegrationService.Client
 
             // Sample code, overwrite in project source to customize return values!
             var rows = GetData(parameters).Items.Cast<IDictionary>().ToList();
-            var items = rows.Select(data =>
-            {
-                var adapter = DictionaryAdapterFactory.GetAdapter<TItem>(data);
-                return adapter;
-            });
+            var items = rows.Select(data => DictionaryAdapterFactory.GetAdapter<TItem>(data));
 
             var result = new GetDataResult<TItem>
             {

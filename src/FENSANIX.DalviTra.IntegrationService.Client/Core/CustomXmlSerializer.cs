@@ -72,7 +72,7 @@ namespace FENSANIX.DalviTra.IntegrationService.Client.Core
 				var result = stringWriter.ToString();
 
 				const string defaultNamespace = @"xmlns=""http://tempuri.org/""";
-				const string customNamespace = @"xmlns:rev=""2.0.0""";
+				const string customNamespace = @"xmlns:rev=""" + Revision + @"""";
 				var serviceInstanceIdentifier = string.Format(CultureInfo.CurrentCulture, @"xmlns:rid=""{0:D}""", Guid.NewGuid());
 				var utcTimestamp = string.Format(CultureInfo.CurrentCulture, @"xmlns:utc=""{0:o}""", DateTime.UtcNow);
 
